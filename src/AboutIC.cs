@@ -25,6 +25,7 @@ namespace GIF2SOL
             link.LinkClicked += (sender, e) => Process.Start(HomePage);
             Controls.Add(link);
             Controls.Add(info);
+            Height = 120;
         }
     }
 }

@@ -83,7 +83,7 @@ namespace GIF2SOL
         public static void ImgPixelMode()
         {
             textPixels = !textPixels;
-            Ed.WriteMessage(textPixels ? "\nBW pixel mode: text" : "\nBW pixel mode: solid");
+            Ed.WriteMessage("\nBW pixel mode: " + (textPixels ? "text" : "solid"));
         }
 
         public static void ImgFileConvert()
