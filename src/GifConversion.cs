@@ -111,7 +111,7 @@ namespace GIF2SOL
                 foreach (RasterImage img in images)
                 {
                     string file = ((RasterImageDef)tr.GetObject(img.ImageDefId, OpenMode.ForRead)).SourceFileName;
-                    using (Image bmp = File.Exists(file) ? Image.FromFile(file) : null)
+                    using (Bitmap bmp = File.Exists(file) ? new Bitmap(file) : null)
                     {
                         GifConvert(file, mode, img.Orientation.Origin, img.Orientation.Xaxis.Length / (bmp?.Width ?? 1), img.Layer, false);
                     }
