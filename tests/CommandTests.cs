@@ -49,8 +49,8 @@ namespace GIF2SOL.Tests
         [Fact]
         public void ImgInFile_DrawsOpaquePixelsAsColouredSolids_CancelDrawsNothing()
         {
-            Assert.Empty(Run(commands.MySessionCmd2, image + "\nCOLOR\n10,20\n"));
-            List<Entity> drawn = Run(commands.MySessionCmd2, image + "\ncolor\n10,20\n2\n");
+            Assert.Empty(Run(commands.ImgInFile, image + "\nCOLOR\n10,20\n"));
+            List<Entity> drawn = Run(commands.ImgInFile, image + "\ncolor\n10,20\n2\n");
 
             Assert.Equal("(10,22,0) (10,20,0) (12,20,0)", Corners(drawn));
             Assert.Equal("(12,24,0)", ((Solid)drawn[0]).GetPointAt(3).ToString());
@@ -60,10 +60,10 @@ namespace GIF2SOL.Tests
         [Fact]
         public void ImgInFileBw_DrawsDarkPixelsAsSolids_OrAsTextsInTextPixelMode()
         {
-            List<Entity> solids = Run(commands.MySessionCmd2, image + "\nBW\n0,0\n1\n");
-            Run(commands.MySessionCmd6, "");
-            List<Entity> texts = Run(commands.MySessionCmd2, image + "\nBW\n0,0\n1\n");
-            Run(commands.MySessionCmd6, "");
+            List<Entity> solids = Run(commands.ImgInFile, image + "\nBW\n0,0\n1\n");
+            Run(commands.ImgPixelMode, "");
+            List<Entity> texts = Run(commands.ImgInFile, image + "\nBW\n0,0\n1\n");
+            Run(commands.ImgPixelMode, "");
 
             Assert.Equal("(1,0,0)", Corners(solids));
             Assert.Null(solids[0].Color);
@@ -77,10 +77,10 @@ namespace GIF2SOL.Tests
         {
             File.Copy("image.gif", @"c:\DVDTemp\flower.gif", true);
             File.Copy("image.gif", @"c:\DVDTemp\chart.gif", true);
-            Assert.StartsWith("(0,1,0)", Corners(Run(commands.MySessionCmd1, "")));
+            Assert.StartsWith("(0,1,0)", Corners(Run(commands.Gif2SolDebug, "")));
             File.Delete(@"c:\DVDTemp\flower.gif");
 
-            Assert.Equal("(201,0,0)", Corners(Run(commands.MySessionCmd1, "")));
+            Assert.Equal("(201,0,0)", Corners(Run(commands.Gif2SolDebug, "")));
             Assert.Contains(@"not found: c:\DVDTemp\flower.gif", output.ToString());
         }
 
@@ -88,7 +88,7 @@ namespace GIF2SOL.Tests
         public void ImgConvert_DrawsAttachedImageOnItsPlaceSizeAndLayer()
         {
             Run(Host.ImageAttach, image + "\n100,50\n20\n")[0].Layer = "IMAGES";
-            List<Entity> drawn = Run(commands.MySessionCmd3, "ALL\nCOLOR\n");
+            List<Entity> drawn = Run(commands.ImgConvert, "ALL\nCOLOR\n");
 
             Assert.Equal("(100,60,0) (100,50,0) (110,50,0)", Corners(drawn));
             Assert.All(drawn, e => Assert.Equal("IMAGES", e.Layer));
@@ -97,8 +97,8 @@ namespace GIF2SOL.Tests
         [Fact]
         public void ImgQrCode_DrawsDarkModulesOnTheMatrixGrid_RefusesEmptyText()
         {
-            string drawn = Corners(Run(commands.MySessionCmd4, "HELLO WORLD\n5,5\n2\n"));
-            Assert.Empty(Run(commands.MySessionCmd4, "\n"));
+            string drawn = Corners(Run(commands.ImgQrCode, "HELLO WORLD\n5,5\n2\n"));
+            Assert.Empty(Run(commands.ImgQrCode, "\n"));
 
             List<System.Collections.BitArray> rows = new QRCodeGenerator().CreateQrCode("HELLO WORLD", QRCodeGenerator.ECCLevel.M).ModuleMatrix;
             int n = rows.Count;
@@ -110,15 +110,15 @@ namespace GIF2SOL.Tests
         public void ImgInUrl_DrawsDownloadedImage_OrSaysTheDownloadFailed()
         {
             string url = new Uri(image).AbsoluteUri;
-            Assert.Equal(3, Run(commands.MySessionCmd5, url + "\nCOLOR\n0,0\n1\n").Count);
-            Assert.Empty(Run(commands.MySessionCmd5, url + "x\nCOLOR\n0,0\n1\n"));
+            Assert.Equal(3, Run(commands.ImgInUrl, url + "\nCOLOR\n0,0\n1\n").Count);
+            Assert.Empty(Run(commands.ImgInUrl, url + "x\nCOLOR\n0,0\n1\n"));
             Assert.Contains("Cannot download", output.ToString());
         }
 
         [Fact]
         public void ImgAbout_OpensTheWindowWithTheVersion()
         {
-            commands.MySessionCmd7();
+            commands.ImgAbout();
             AboutIC about = System.Windows.Forms.Application.OpenForms.OfType<AboutIC>().Single();
             Assert.Contains("Version " + typeof(AboutIC).Assembly.GetName().Version, about.Controls[1].Text);
             about.Close();

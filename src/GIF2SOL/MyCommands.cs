@@ -13,7 +13,7 @@ namespace GIF2SOL.GIF2SOL
     public class MyCommands
     {
         [CommandMethod("RaldeRio", "GIF2SOLdebug", "GIF2SOLdebug", CommandFlags.Session)]
-        public void MySessionCmd1()
+        public void Gif2SolDebug()
         {
             // Debug command with fixed local paths; both files must exist for it to convert
             // anything.
@@ -32,41 +32,41 @@ namespace GIF2SOL.GIF2SOL
         }
 
         [CommandMethod("RaldeRio", "IMGINFILE", "IMGINFILE", CommandFlags.Session)]
-        public void MySessionCmd2()
+        public void ImgInFile()
         {
             GifConversion.ImgFileConvert();
         }
 
 
         [CommandMethod("RaldeRio", "IMGCONVERT", "IMGCONVERT", CommandFlags.Session)]
-        public void MySessionCmd3()
+        public void ImgConvert()
         {
             GifConversion.ImgConvertSelection();
         }
 
 
         [CommandMethod("RaldeRio", "IMGQRCODE", "IMGQRCODE", CommandFlags.Session)]
-        public void MySessionCmd4()
+        public void ImgQrCode()
         {
             GifConversion.QRcode();
         }
 
 
         [CommandMethod("RaldeRio", "IMGINURL", "IMGINURL", CommandFlags.Session)]
-        public void MySessionCmd5()
+        public void ImgInUrl()
         {
             GifConversion.ImgURLConvert();
         }
 
         [CommandMethod("RaldeRio", "IMGPIXELMODE", "IMGPIXELMODE", CommandFlags.Session)]
-        public void MySessionCmd6()
+        public void ImgPixelMode()
         {
             // toggle pixel mode
             GifConversion.ImgPixelMode();
         }
 
         [CommandMethod("RaldeRio", "IMGABOUT", "IMGABOUT", CommandFlags.Session)]
-        public void MySessionCmd7()
+        public void ImgAbout()
         {
             // Pop-up about window
             AboutIC ab = new AboutIC();
