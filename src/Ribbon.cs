@@ -79,9 +79,9 @@ namespace GIF2SOL
                     ribPanelSrc.Items.Add(button2);
 
                     // Row panel stacks the smaller buttons vertically beside the two large ones.
-                    RibbonRowPanel rr;
-                    rr = new RibbonRowPanel();
-                    rr.IsTopJustified = true;
+                    RibbonRowPanel rowPanel;
+                    rowPanel = new RibbonRowPanel();
+                    rowPanel.IsTopJustified = true;
 
                     RibbonButton button3;
                     button3 = new RibbonButton();
@@ -95,7 +95,7 @@ namespace GIF2SOL
                     button3.Size = RibbonItemSize.Standard;
                     button3.CommandParameter = "\x1BIMGINFILE ";
                     button3.CommandHandler = new AdskCommandHandler();
-                    rr.Items.Add(button3);
+                    rowPanel.Items.Add(button3);
 
                     // button6 and button8 have no LargeImage; they are only shown at Standard
                     // size.
@@ -124,12 +124,12 @@ namespace GIF2SOL
                     button8.CommandHandler = new AdskCommandHandler();
 
                     // Row breaks put each button on its own line inside the row panel.
-                    rr.Items.Add(new RibbonRowBreak());
-                    rr.Items.Add(button6);
-                    rr.Items.Add(new RibbonRowBreak());
-                    rr.Items.Add(button8);
+                    rowPanel.Items.Add(new RibbonRowBreak());
+                    rowPanel.Items.Add(button6);
+                    rowPanel.Items.Add(new RibbonRowBreak());
+                    rowPanel.Items.Add(button8);
 
-                    ribPanelSrc.Items.Add(rr);
+                    ribPanelSrc.Items.Add(rowPanel);
 
                 }
             }
