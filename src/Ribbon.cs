@@ -135,7 +135,7 @@ namespace GIF2SOL
             }
 
 
-            catch (Autodesk.AutoCAD.Runtime.Exception ex)
+            catch (Autodesk.AutoCAD.Runtime.Exception)
             {
             }
 
@@ -182,9 +182,9 @@ namespace GIF2SOL
                 RibbonButton ribbonButton = parameter as RibbonButton;
                 if (ribbonButton != null)
                 {
-                    // Sends the command text to the active document's command line; echo is off
-                    // and the string is run as if typed, which needs an open document.
-                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.SendStringToExecute(ribbonButton.CommandParameter.ToString(), true, false, true);
+                    // Sends the command text to the active document, which is activated; the
+                    // command is echoed and run as if typed, which needs an open document.
+                    doc.SendStringToExecute(ribbonButton.CommandParameter.ToString(), true, false, true);
                     // Returns keyboard focus from the ribbon to the drawing so the command's
                     // prompts get input.
                     Autodesk.AutoCAD.Internal.Utils.SetFocusToDwgView();
