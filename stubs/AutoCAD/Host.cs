@@ -28,7 +28,10 @@ namespace Autodesk.AutoCAD
                 MethodInfo method = types.Append(typeof(Host)).SelectMany(type => type.GetMethods()).FirstOrDefault(m => name.Equals(
                     m.GetCustomAttribute<CommandMethodAttribute>()?.GlobalName, StringComparison.OrdinalIgnoreCase));
                 method?.Invoke(method.IsStatic ? null : Activator.CreateInstance(method.DeclaringType), null);
-                Console.Write(method == null && name != "" ? "Unknown command \"" + name + "\"." : "");
+                if (method == null && name != "")
+                {
+                    Console.Write("Unknown command \"" + name + "\".");
+                }
             }
             // A modeless window still open keeps the host running until it is closed.
             if (Forms.Application.OpenForms.Count > 0)
